@@ -211,6 +211,14 @@ namespace EWayAPI
         }
 
         /// <summary>
+        /// Fraud risk score returned by the Beagle gateway.
+        /// </summary>
+        public decimal BeagleScore
+        {
+            get { return ewayBeagleScore; }
+        }
+
+        /// <summary>
         /// Error message(s) if the transaction was not successful.
         /// </summary>
         public string Error

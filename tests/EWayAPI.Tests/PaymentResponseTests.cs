@@ -1,0 +1,43 @@
+using System;
+using EWayAPI;
+using Xunit;
+
+namespace EWayAPI.Tests
+{
+    public class PaymentResponseTests
+    {
+        [Fact]
+        public void ReadsEachFieldOfTheGatewayAnswer()
+        {
+            PaymentResponse response = new PaymentResponse(
+                "<ewayResponse><ewayTrxnStatus>True</ewayTrxnStatus><ewayTrxnError>00,Approved</ewayTrxnError>" +
+                "<ewayTrxnNumber>T-1</ewayTrxnNumber><ewayTrxnOption1>a</ewayTrxnOption1><ewayTrxnOption2>b</ewayTrxnOption2>" +
+                "<ewayTrxnOption3>c</ewayTrxnOption3><ewayReturnAmount>1050</ewayReturnAmount><ewayAuthCode>123456</ewayAuthCode>" +
+                "<ewayTrxnReference>987</ewayTrxnReference><ewayBeagleScore>12.5</ewayBeagleScore></ewayResponse>",
+                null, "http://127.0.0.1/");
+
+            Assert.True(response.Status);
+            Assert.Equal("00,Approved", response.Error);
+            Assert.Equal("T-1", response.TransactionNumber);
+            Assert.Equal("a", response.Option1);
+            Assert.Equal("b", response.Option2);
+            Assert.Equal("c", response.Option3);
+            Assert.Equal(10.50m, response.ReturnAmount);
+            Assert.Equal("123456", response.AuthorisationCode);
+            Assert.Equal("987", response.TransactionReference);
+            Assert.Equal(12.5m, response.BeagleScore);
+        }
+
+        [Fact]
+        public void EmptyElementKeepsDefaultAndUnknownElementThrows()
+        {
+            PaymentResponse response = new PaymentResponse(
+                "<ewayResponse><ewayTrxnError/><ewayTrxnStatus>False</ewayTrxnStatus></ewayResponse>", null, "http://127.0.0.1/");
+            Assert.False(response.Status);
+            Assert.Equal(string.Empty, response.Error);
+
+            Assert.Throws<Exception>(() => new PaymentResponse(
+                "<ewayResponse><ewayNewField>x</ewayNewField></ewayResponse>", null, "http://127.0.0.1/"));
+        }
+    }
+}
