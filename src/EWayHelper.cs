@@ -113,9 +113,11 @@ namespace EWayAPI
             request.CustomerPostalCode = postCode.LimitChars(6);
             request.InvoiceDescription = invoiceDescription.LimitChars(255);
             request.CVN = cvn.LimitChars(4);  // should only be 3, but we will find out when we process it.
+            request.CustomerIPAddress = ipAddress;
+            request.CustomerBillingCountry = billingCountry;
 
-           // ipAddress and billingCountry are accepted but never set on the request, so this
-           // overload never sends the Beagle fields.
+           // ipAddress and billingCountry are passed through unchanged, and ToXml sends them only
+           // as a pair.
            return ProcessPayment(ProcessingUri.LiveGatewayWithCVN, request);
         }
         
@@ -169,9 +171,10 @@ namespace EWayAPI
                 try
                 {
                     // Send the request data
-                    stream = webReq.GetRequestStream();
-                    stream.Write(byteArray, 0, byteArray.Length);
-                    stream.Close();
+                    using (stream = webReq.GetRequestStream())
+                    {
+                        stream.Write(byteArray, 0, byteArray.Length);
+                    }
                 }
                 catch
                 {
@@ -234,7 +237,10 @@ namespace EWayAPI
                 }
 
                 // An error occurred with the server
-                return new PaymentResponse(false, "Error: " + response.StatusDescription, request);
+                using (response)
+                {
+                    return new PaymentResponse(false, "Error: " + response.StatusDescription, request);
+                }
             }
             catch (Exception exp)
             {

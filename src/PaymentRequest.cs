@@ -67,6 +67,7 @@ namespace EWayAPI
             // digits, such as 25, becomes "-1975".
             ewayCardExpiryYear = (expiryYear - 2000).ToString("00");
             ewayOption1 = invoiceReference;
+            ewayCustomerInvoiceRef = invoiceReference;
         }
 
         /// <summary>

@@ -134,17 +134,15 @@ namespace EWayAPI
                                     ewayTrxnReference = xmlTR.Value;
                                     break;
                                 case "ewayBeagleScore":
-                                    // Decimal.Parse uses the current culture, so a "." decimal
-                                    // separator may fail to parse on machines with other culture
-                                    // settings.
-                                    ewayBeagleScore = Decimal.Parse(xmlTR.Value);
+                                    // The gateway sends a "." decimal separator whatever the
+                                    // culture of this machine.
+                                    ewayBeagleScore = Decimal.Parse(xmlTR.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break;
 
                                 default:
-                                    // Any text-bearing element not listed above makes the whole
-                                    // response fail to parse. A new gateway field therefore needs
-                                    // a case here before responses carrying it are accepted.
-                                    throw new Exception("Unknown field in response.");
+                                    // Other elements, such as the request fields that eWay sends
+                                    // back, are ignored.
+                                    break;
                             }
                         }
                     }

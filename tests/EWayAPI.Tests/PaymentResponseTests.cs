@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using EWayAPI;
 using Xunit;
 
@@ -29,15 +30,33 @@ namespace EWayAPI.Tests
         }
 
         [Fact]
-        public void EmptyElementKeepsDefaultAndUnknownElementThrows()
+        public void EmptyElementKeepsDefaultAndEchoedRequestFieldIsIgnored()
         {
             PaymentResponse response = new PaymentResponse(
-                "<ewayResponse><ewayTrxnError/><ewayTrxnStatus>False</ewayTrxnStatus></ewayResponse>", null, "http://127.0.0.1/");
-            Assert.False(response.Status);
+                "<ewayResponse><ewayTrxnError/><ewayCustomerEmail>jane@example.com</ewayCustomerEmail>" +
+                "<ewayTrxnStatus>True</ewayTrxnStatus></ewayResponse>", null, "http://127.0.0.1/");
+            Assert.True(response.Status);
             Assert.Equal(string.Empty, response.Error);
+        }
 
-            Assert.Throws<Exception>(() => new PaymentResponse(
-                "<ewayResponse><ewayNewField>x</ewayNewField></ewayResponse>", null, "http://127.0.0.1/"));
+        [Fact]
+        public void ReadsBeagleScoreWithAPeriodUnderACommaDecimalCulture()
+        {
+            CultureInfo original = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                PaymentResponse response = new PaymentResponse(
+                    "<ewayResponse><ewayBeagleScore>12.5</ewayBeagleScore></ewayResponse>", null, "http://127.0.0.1/");
+                Assert.Equal(12.5m, response.BeagleScore);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = original;
+            }
         }
     }
 }
