@@ -198,7 +198,6 @@ namespace EWayAPI
                         return new PaymentResponse(false, "Error: " + webExp.Message, request);
                     }
                     response = (HttpWebResponse) webExp.Response;
-                    reader = null;
                     // Get the response stream
                     reader = new StreamReader(response.GetResponseStream(), Encoding.ASCII);
                     // Read the response data
@@ -216,7 +215,6 @@ namespace EWayAPI
                 // using its status description.
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    reader = null;
                     // Get the response stream
                     reader = new StreamReader(response.GetResponseStream(), Encoding.ASCII);
                     // Read the response data
