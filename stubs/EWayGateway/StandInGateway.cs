@@ -22,7 +22,7 @@ namespace EWayGateway
             "/gateway/xmlpayment.asp",
             "/gateway_cvn/xmlpayment.asp",
             "/gateway/xmlstored.asp",
-            "/gateway_cvn/xmlbeagle.asp"
+            beaglePath
         };
         private const string beaglePath = "/gateway_cvn/xmlbeagle.asp";
         private HttpListener listener;
